@@ -5,7 +5,7 @@
 <portal:CornerRounderTop ID="ctop1" runat="server" />
 <h2><asp:Literal ID="ltrTitle" runat="server" /></h2>
 <telerik:RadGrid ID="radGrid" runat="server" />
-<portal:mojoGridView ID="gvItems" runat="server" AutoGenerateColumns="false" PageSize="10">
+<portal:mojoGridView ID="gvItems" runat="server" AutoGenerateColumns="false" EnableViewState="false">
 <Columns>
 <asp:BoundField DataField="Name" />
 <asp:BoundField DataField="Description" />
