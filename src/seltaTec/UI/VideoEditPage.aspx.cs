@@ -255,13 +255,12 @@ namespace seltaTec.UI
         {
             List<seltaTecClip> items = repository.GetAll(moduleId);
 
+            gvItems.AllowPaging = items.Count > gvItems.PageSize;
             gvItems.DataSource = items;
             gvItems.DataBind();
 
             radGrid.DataSource = items;
             radGrid.DataBind();
-
-            gvItems.AllowPaging = items.Count > gvItems.PageSize;
         }
 
         private void PopulateLabels()
