@@ -103,7 +103,7 @@ namespace mojoPortal.Web.Framework
 namespace mojoPortal.Web.UI
 {
     /// <summary>The module's outer panel: renders the class module{ModuleId} that scripts select.</summary>
-    public class ModulePanel : Panel
+    public class ModulePanel : mojoPanel
     {
         public int ModuleId { get; set; }
 
@@ -116,7 +116,24 @@ namespace mojoPortal.Web.UI
         }
     }
 
-    public class mojoPanel : Panel { }
+    /// <summary>
+    /// A panel that doesn't indent what it holds: Mono's writer indents a textarea's text, which
+    /// the browser would post back with the tabs.
+    /// </summary>
+    public class mojoPanel : Panel
+    {
+        public override void RenderBeginTag(HtmlTextWriter writer)
+        {
+            base.RenderBeginTag(writer);
+            writer.Indent--;
+        }
+
+        public override void RenderEndTag(HtmlTextWriter writer)
+        {
+            writer.Indent++;
+            base.RenderEndTag(writer);
+        }
+    }
 
     public class mojoButton : Button { }
 

@@ -78,9 +78,9 @@ public class SiteTests : IClassFixture<Site>
         Assert.Contains("src=\"../../Data/Video/" + oldImage + "\"", page);
         string editUrl = url + "&itemid=" + Guid(page, "Before");
 
-        page = site.Post(editUrl, page, new() { [Main + "txtName"] = "After", [Main + "txtDescription"] = "changed", [Main + "chkPublish"] = null, [Main + "btnSave"] = "Save" },
+        page = site.Post(editUrl, page, new() { [Main + "txtName"] = "After", [Main + "chkPublish"] = null, [Main + "btnSave"] = "Save" },
             new() { ["nifVideo"] = ("new.webm", new byte[500]) });
-        Assert.Matches("<td>After</td><td>[0-9A-F]{32}\\.webm</td><td>" + oldImage + "</td><td>changed</td><td><span[^>]*><input[^>]*disabled=\"disabled\" /></span>", page);
+        Assert.Matches("<td>After</td><td>[0-9A-F]{32}\\.webm</td><td>" + oldImage + "</td><td>Before text</td><td><span[^>]*><input[^>]*disabled=\"disabled\" /></span>", page);
         Assert.DoesNotContain(oldVideo, site.VideoFiles());
         Assert.Contains(oldImage, site.VideoFiles());
     }
