@@ -144,6 +144,7 @@ public class SiteTests : IClassFixture<Site>
         string host = "/Default.aspx?pageid=" + (100 + mid);
         Assert.DoesNotContain("jwplayer(", site.Get(host));
 
+        site.AddClip(mid, "Oldest");
         site.AddClip(mid, "Older", image: Png(60, 40));
         site.AddClip(mid, "Hidden", published: false);
         site.AddClip(other, "Elsewhere");
