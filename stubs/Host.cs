@@ -182,10 +182,15 @@ namespace mojoPortal.Web
     public class HostModule : IHttpModule
     {
         static readonly object sync = new object();
+        static bool started;
 
         public void Init(HttpApplication application)
         {
-            lock (sync) HostDb.CreateDatabase();
+            lock (sync)
+            {
+                if (!started) HostDb.CreateDatabase();
+                started = true;
+            }
         }
 
         public void Dispose() { }
