@@ -83,6 +83,13 @@ public class SiteTests : IClassFixture<Site>
         Assert.Matches("<td>After</td><td>[0-9A-F]{32}\\.webm</td><td>" + oldImage + "</td><td>Before text</td><td><span[^>]*><input[^>]*disabled=\"disabled\" /></span>", page);
         Assert.DoesNotContain(oldVideo, site.VideoFiles());
         Assert.Contains(oldImage, site.VideoFiles());
+
+        page = site.Get(editUrl);
+        Assert.Contains("Only Flash and image files are accepted", site.Post(editUrl, page,
+            new() { [Main + "txtName"] = "Wrong", [Main + "btnSave"] = "Save" }, new() { ["nifVideo"] = ("bad.exe", new byte[500]) }));
+        Assert.Contains("Only Flash and image files are accepted", site.Post(editUrl, page,
+            new() { [Main + "btnSave"] = "Save" }, new() { ["nuImageUrl"] = ("bad.txt", new byte[500]) }));
+        Assert.Contains("<td>After</td>", site.Get(url));
     }
 
     [Fact]

@@ -198,8 +198,9 @@ namespace seltaTec.UI
                     }
                     else
                     {
+                        DeleteVideoFromServer(file);
                         lblVideoUrlError.Visible = true;
-                        lblVideoUrlError.Text = error;
+                        if (error != string.Empty) lblVideoUrlError.Text = error;
                     }
                 }
             }
@@ -208,14 +209,20 @@ namespace seltaTec.UI
                 // Edit
                 item = repository.GetOne(itemGuid);
 
-                SaveVideoUrl(ref error, out file);
+                if (!SaveVideoUrl(ref error, out file))
+                {
+                    lblVideoUrlError.Visible = true;
+                    lblVideoUrlError.Text = error;
+                    return;
+                }
 
-                SaveImageUrl(out imageUrl);
+                bool imageSaved = SaveImageUrl(out imageUrl);
 
                 file = file == string.Empty ? item.VideoURL : file;
                 imageUrl = imageUrl == string.Empty ? item.ImageURL : imageUrl;
                 repository.Update(itemGuid, txtName.Text, file, imageUrl
                     , txtDescription.Text, chkPublish.Checked);
+                if (!imageSaved) return;
                 
                 // Reset
                 itemGuid = Guid.Empty;
@@ -402,6 +409,7 @@ namespace seltaTec.UI
                             p.Save(fileName, objImage.RawFormat);
                         }
                     }
+                    objImage.Dispose();
                     fileName = fileNameToSaveResult + fileExt;
 
                     // Delete old file

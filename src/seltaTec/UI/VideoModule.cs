@@ -63,10 +63,10 @@ namespace seltaTec.UI
             }
             script.Append("'width': '" + config.Width + "',");
             script.Append("'height': '" + config.Height + "',");
-            script.Append("'file': '" + video + item.VideoURL + "'");
+            script.Append("'file': '" + HttpUtility.JavaScriptStringEncode(video + item.VideoURL) + "'");
             if (item.ImageURL != string.Empty)
             {
-                script.Append(",'image': '" + video + item.ImageURL + "'");
+                script.Append(",'image': '" + HttpUtility.JavaScriptStringEncode(video + item.ImageURL) + "'");
             }
             script.Append("});");
 
