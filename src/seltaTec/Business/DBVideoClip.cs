@@ -44,7 +44,7 @@ namespace seltaTec.Business
         }
 
         /// <summary>The newest published clip of the module, or null when it has none.</summary>
-        public seltaTecClip GetLastest(int moduleId)
+        public seltaTecClip GetLatest(int moduleId)
         {
             List<seltaTecClip> clips = GetVideos(moduleId, 1);
             return clips.Count > 0 ? clips[0] : null;

@@ -125,7 +125,7 @@ namespace seltaTec.UI
 
         private void BindListVideo()
         {
-            item = repository.GetLastest(ModuleId);
+            item = repository.GetLatest(ModuleId);
             if (item == null) return;
 
             if (config.UseDropDownList)
