@@ -385,7 +385,7 @@ namespace seltaTec.UI
                     }
 
                     string serverFolder = Server.MapPath("~/" + ConfigurationManager.AppSettings["VideoFolder"]);
-                    string fileNameToSaveResult = Guid.NewGuid().ToString().Replace("-", "").ToUpper();
+                    string uniqueName = Guid.NewGuid().ToString().Replace("-", "").ToUpper();
 
                     System.Drawing.Image objImage = System.Drawing.Image.FromStream(nuImageUrl.FileContent);
                     nuImageUrl.FileContent.Close();
@@ -393,7 +393,7 @@ namespace seltaTec.UI
                     int smallImageWidth = (config.Width > 0) ? config.Width : 250;
                     int smallImageHeight = (config.Height > 0) ? config.Height : 200;
                     Utilities.ResizeImage(ref intResizedW, ref intResizedH, smallImageWidth, smallImageHeight, objImage.Width, objImage.Height);
-                    fileName = serverFolder + fileNameToSaveResult + fileExt;
+                    fileName = serverFolder + uniqueName + fileExt;
                     //resizing image
                     if (intResizedH != 0)
                     {
@@ -410,7 +410,7 @@ namespace seltaTec.UI
                         }
                     }
                     objImage.Dispose();
-                    fileName = fileNameToSaveResult + fileExt;
+                    fileName = uniqueName + fileExt;
 
                     // Delete old file
                     if (item != null && !string.IsNullOrEmpty(item.ImageURL))
@@ -436,21 +436,21 @@ namespace seltaTec.UI
 
         private void DeleteImageFromServer()
         {
-            string strUploadFolder = Request.PhysicalApplicationPath + ConfigurationManager.AppSettings["VideoFolder"] + item.ImageURL;
-            strUploadFolder = strUploadFolder.Replace("/", "\\");
+            string filePath = Request.PhysicalApplicationPath + ConfigurationManager.AppSettings["VideoFolder"] + item.ImageURL;
+            filePath = filePath.Replace("/", "\\");
 
-            if (File.Exists(strUploadFolder))
+            if (File.Exists(filePath))
             {
-                File.Delete(strUploadFolder);
+                File.Delete(filePath);
             }
         }
 
         private void DeleteVideoFromServer(string videoURL)
         {
-            string strUploadFolder = Request.PhysicalApplicationPath + ConfigurationManager.AppSettings["VideoFolder"] + videoURL;
-            if (File.Exists(strUploadFolder))
+            string filePath = Request.PhysicalApplicationPath + ConfigurationManager.AppSettings["VideoFolder"] + videoURL;
+            if (File.Exists(filePath))
             {
-                File.Delete(strUploadFolder);
+                File.Delete(filePath);
             }
         }
 
@@ -487,8 +487,8 @@ namespace seltaTec.UI
         {
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                ImageButton btnDelText = e.Row.FindControl("ibtnDelete") as ImageButton;
-                Utilities.AddConfirmButton(btnDelText, VideoResource.DeleteConfirmWarning);
+                ImageButton deleteButton = e.Row.FindControl("ibtnDelete") as ImageButton;
+                Utilities.AddConfirmButton(deleteButton, VideoResource.DeleteConfirmWarning);
             }
         }
 
