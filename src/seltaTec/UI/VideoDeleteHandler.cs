@@ -37,8 +37,6 @@ namespace seltaTec.UI
             // The module Guid is passed where a page Guid is expected, so friendly URLs are
             // removed only if they were stored under the module's Guid.
             FriendlyUrl.DeleteByPageGuid(moduleGuid);
-
-            return;
         }
 
     }
